@@ -1,0 +1,12 @@
+using FreeSql;
+
+namespace RALVAVEX.FreesqlContext.Factory
+{
+    public interface IUnitOfWorkFactory<T> where T : FreeDBContext
+    {
+        UnitOfWorkManager UowManger
+        {
+            get;
+        }
+    }
+}

@@ -2,7 +2,7 @@ namespace RALVAVEX.FreesqlContext
 {
     public enum DataProvider
     {
-        MySql, SqlServer, PostgreSQL
+        MySql, SqlServer, PostgreSQL, Sqlite
     }
     public class FreeDbContextOption
     {

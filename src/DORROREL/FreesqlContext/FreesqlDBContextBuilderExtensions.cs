@@ -32,7 +32,7 @@ namespace RALVAVEX.FreesqlContext
             }
 
             var freeSqlBuilder = new FreeSqlBuilder()
-        .UseConnectionString(options.DataProvider, options.ConnectionString);
+        .UseConnectionString(Enum.Parse<DataType>(options.DataProvider.ToString()), options.ConnectionString);
 
             if (configuration != null && configuration.GetValue<bool>("UseAdoConnectionPool"))
                 freeSqlBuilder.UseAdoConnectionPool(true);
@@ -66,7 +66,7 @@ namespace RALVAVEX.FreesqlContext
             ifreesql.Aop.CurdAfter += (s, e) =>
             {
                 if (e.ElapsedMilliseconds > options.SqlTimeoutMilliseconds)
-                    Log.ForContext<FreeContext>().ForContext("sql", e.Sql)
+                    Log.ForContext<FreeDBContext>().ForContext("sql", e.Sql)
                         .ForContext("milliseconds", e.ElapsedMilliseconds)
                         .ForContext("dbtype", e.CurdType)
                         .Warning($"Sql超时追踪:{e.ElapsedMilliseconds} ms ,执行时间过长,请分析并追踪 Sql:{e.Sql} ");
@@ -76,19 +76,19 @@ namespace RALVAVEX.FreesqlContext
             {
                 ifreesql.Aop.CurdBefore += (s, e) =>
                 {
-                    Log.ForContext<FreeContext>().ForContext("sql", e.Sql)
+                    Log.ForContext<FreeDBContext>().ForContext("sql", e.Sql)
                      .ForContext("dbtype", e.CurdType)
                      .Information("Sql命令追踪:正在执行数据库操作,请分析并追踪 Sql:" + e.Sql + " ");
                 };
 
                 ifreesql.Aop.TraceBefore += (_, e) =>
                 {
-                    Log.ForContext<FreeContext>().Warning($"TraceBefore命令追踪:{e.Identifier}  -- {e.Operation} ");
+                    Log.ForContext<FreeDBContext>().Warning($"TraceBefore命令追踪:{e.Identifier}  -- {e.Operation} ");
                 };
 
                 ifreesql.Aop.TraceAfter += (_, e) =>
                 {
-                    var log = Log.ForContext<FreeContext>().ForContext("milliseconds", e.ElapsedMilliseconds, true);
+                    var log = Log.ForContext<FreeDBContext>().ForContext("milliseconds", e.ElapsedMilliseconds, true);
 
                     log.Warning($"TraceAfter命令追踪:{e.Identifier}  -- {e.Operation}  {e.Remark} {e.Exception?.Message} {e.ElapsedMilliseconds}ms ");
                 };

@@ -106,6 +106,8 @@ namespace RALVAVEX.FreesqlContext.Tests
             Assert.Equal("b.\"F\" IN (1,2)", Sql(FilterType.Enum, Equal, "1, 2"));
             Assert.Equal("b.\"F\" IN (5)", Sql(FilterType.RelationKey, Contains, new List<long> { 0, 5 }));
             Assert.Equal("b.\"F\" NOT IN (1,'a')", Sql(FilterType.DropdownSelect, NotEqual, new List<object> { 1, "a" }));
+            Assert.Equal("b.\"F\" NOT IN (1,2)", Sql(FilterType.DropdownSelect, NotEqual, new List<long> { 1, 2 }));
+            Assert.Equal("b.\"F\" IN (1,2)", Sql(FilterType.DropdownText, Equal, new[] { 1, 2 }));
             Assert.Equal("b.\"F\" = 'x'", Sql(FilterType.DropdownText, Contains, "x"));
             Assert.Null(Sql(FilterType.DropdownText, NotEqual, "x"));
             Assert.Equal("b.\"F\" != 't'", Sql(FilterType.Bool, NotEqual, true));
@@ -113,6 +115,9 @@ namespace RALVAVEX.FreesqlContext.Tests
                 Sql(FilterType.DateRange, Contains, new List<object> { "2026-01-01", "2026-01-31" }));
             Assert.Equal("b.\"F\" >='2026-01-01'", Sql(FilterType.Date, Later, "2026-01-01"));
             Assert.Equal("b.\"F\" <='2026-01-31 23:59:59'", Sql(FilterType.Date, DateLessThanOrEqual, "2026-01-31"));
+            Assert.Equal("b.\"F\" BETWEEN '2026-01-01 00:00:00' AND '2026-01-31 23:59:59'",
+                Sql(FilterType.Date, Between, new DateTime(2026, 1, 1), new DateTime(2026, 1, 31)));
+            Assert.Equal("b.\"F\" <='2026-01-31 23:59:59'", Sql(FilterType.Date, Before, new DateTime(2026, 1, 31, 8, 0, 0)));
             Assert.Throws<NotSupportedException>(() => Sql(FilterType.Grid, Equal, 1));
         }
 
@@ -150,6 +155,10 @@ namespace RALVAVEX.FreesqlContext.Tests
             request.Filters = new List<FieldFilter> { F("IsPaid", Equal, "0"), F("Status", Equal, "2"), F("MinAmount", Equal, "") };
             request.MapFiltersToProperties();
             Assert.Equal((5, false, OrderStatus.Shipped), (request.MinAmount, request.IsPaid, request.Status));
+
+            request.Filters = new List<FieldFilter> { F("Status", Equal, 1L) };
+            request.MapFiltersToProperties();
+            Assert.Equal(OrderStatus.Paid, request.Status);
         }
     }
 }

@@ -128,7 +128,7 @@ namespace RALVAVEX.FreesqlContext.DynamicTables
             {
                 try
                 {
-                    return System.Convert.ChangeType(value, targetType);
+                    return targetType.IsEnum ? Enum.ToObject(targetType, value) : System.Convert.ChangeType(value, targetType);
                 }
                 catch
                 {

@@ -337,9 +337,9 @@ namespace RALVAVEX.FreesqlContext
             }
 
             // 支持object列表
-            if (value is IEnumerable<object> objValues && !(value is string))
+            if (value is System.Collections.IEnumerable objValues && !(value is string))
             {
-                var validObjValues = objValues.Where(v => v != null).ToList();
+                var validObjValues = objValues.Cast<object>().Where(v => v != null).ToList();
                 if (!validObjValues.Any())
                     return "1 = 0";
 
@@ -395,9 +395,9 @@ namespace RALVAVEX.FreesqlContext
         /// </summary>
         private static string BuildNotInCondition(string fieldExpression, object value)
         {
-            if (value is IEnumerable<object> objValues && !(value is string))
+            if (value is System.Collections.IEnumerable objValues && !(value is string))
             {
-                var validObjValues = objValues.Where(v => v != null).ToList();
+                var validObjValues = objValues.Cast<object>().Where(v => v != null).ToList();
                 if (!validObjValues.Any())
                     return "1 = 1";
 
@@ -444,7 +444,7 @@ namespace RALVAVEX.FreesqlContext
             {
                 case FilterOperator.Between:
                     if (value != null && secondValue != null)
-                        return $"{fieldExpression} BETWEEN {FormatSqlValue(value)} AND {FormatSqlValue(secondValue+ " 23:59:59")}";
+                        return $"{fieldExpression} BETWEEN {FormatSqlValue(value)} AND {FormatSqlValue(secondValue is DateTime secondDate ? secondDate.Date.Add(new TimeSpan(23, 59, 59)) : secondValue+ " 23:59:59")}";
                     break;
                 case FilterOperator.DateGreaterThanOrEqual:
                     if (value != null)
@@ -452,7 +452,7 @@ namespace RALVAVEX.FreesqlContext
                     break;
                 case FilterOperator.DateLessThanOrEqual:
                     if (value != null)
-                        return fieldExpression + " <=" + FormatSqlValue(value + " 23:59:59");
+                        return fieldExpression + " <=" + FormatSqlValue(value is DateTime date ? date.Date.Add(new TimeSpan(23, 59, 59)) : value + " 23:59:59");
                     break;
                 case FilterOperator.IsNotEmpty:
                     return fieldExpression + " IS NOT NULL ";

@@ -78,7 +78,7 @@ public static class DynamicTableCache
         }
 
         var currentCultureName = Thread.CurrentThread.CurrentUICulture.Name;
-        var isCn = currentCultureName.Equals("zh-cn", StringComparison.OrdinalIgnoreCase);
+        var isCn = string.IsNullOrWhiteSpace(currentCultureName) || currentCultureName.Equals("zh-cn", StringComparison.OrdinalIgnoreCase);
         return operators.Select(c => new DictDataServiceModel
         {
             DictLabel = isCn ? c.GetDisplayNameByCultureInfo() : _filterOperatorTranslations[c],
@@ -132,7 +132,7 @@ public static class DynamicTableCache
     /// <returns>表配置</returns>
     public static DynamicTableConfig GetTableConfigByDynamicCode(string dynamicCode, bool isDebugger = false)
     {
-        var currentCulture = CultureInfo.CurrentCulture.Name;
+        var currentCulture = CultureInfo.CurrentUICulture.Name;
         if (string.IsNullOrWhiteSpace(dynamicCode))
             throw new ArgumentException("动态代码不能为空", nameof(dynamicCode));
 

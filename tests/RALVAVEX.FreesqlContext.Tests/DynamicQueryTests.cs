@@ -116,7 +116,7 @@ namespace RALVAVEX.FreesqlContext.Tests
             Assert.Equal("b.\"F\" >='2026-01-01'", Sql(FilterType.Date, Later, "2026-01-01"));
             Assert.Equal("b.\"F\" <='2026-01-31 23:59:59'", Sql(FilterType.Date, DateLessThanOrEqual, "2026-01-31"));
             Assert.Equal("b.\"F\" BETWEEN '2026-01-01 00:00:00' AND '2026-01-31 23:59:59'",
-                Sql(FilterType.Date, Between, new DateTime(2026, 1, 1), new DateTime(2026, 1, 31)));
+                Sql(FilterType.Date, Contains, new[] { new DateTime(2026, 1, 1), new DateTime(2026, 1, 31) }));
             Assert.Equal("b.\"F\" <='2026-01-31 23:59:59'", Sql(FilterType.Date, Before, new DateTime(2026, 1, 31, 8, 0, 0)));
             Assert.Throws<NotSupportedException>(() => Sql(FilterType.Grid, Equal, 1));
         }

@@ -432,7 +432,7 @@ namespace RALVAVEX.FreesqlContext
             List<object> objectSet;
             if (value != null && filterOperator ==  FilterOperator.Contains)
             {
-                objectSet = value as List<object>;
+                objectSet = value is string ? null : (value as System.Collections.IEnumerable)?.Cast<object>().ToList();
                 if (objectSet != null && (objectSet != null && objectSet.Count==2))
                 {
                     filterOperator = FilterOperator.Between;

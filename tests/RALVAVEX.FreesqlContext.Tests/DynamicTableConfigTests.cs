@@ -70,8 +70,7 @@ namespace RALVAVEX.FreesqlContext.Tests
             Assert.Equal(new[] { "等于", "包含" }, zh.FieldDict["Remark"].SupportedOperators.Select(o => o.DictLabel));
             Assert.Equal(new[] { "范围", "晚于", "早于", "包含", "为空", "不为空" }, zh.FieldDict["CreatedAt"].SupportedOperators.Select(o => o.DictLabel));
 
-            CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.InvariantCulture;
-            Assert.Equal("等于", DynamicTableCache.GetTableConfigByDynamicCode("order", true).FieldDict["Remark"].SupportedOperators[0].DictLabel);
+            Assert.Equal("等于", Config("", isDebugger: true).FieldDict["Remark"].SupportedOperators[0].DictLabel);
             CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
             CultureInfo.CurrentUICulture = new CultureInfo("zh-CN");
             Assert.Equal("等于", DynamicTableCache.GetTableConfigByDynamicCode("order").FieldDict["Remark"].SupportedOperators[0].DictLabel);

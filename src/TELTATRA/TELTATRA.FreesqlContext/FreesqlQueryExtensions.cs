@@ -444,7 +444,7 @@ namespace RALVAVEX.FreesqlContext
             {
                 case FilterOperator.Between:
                     if (value != null && secondValue != null)
-                        return $"{fieldExpression} BETWEEN {FormatSqlValue(value)} AND {FormatSqlValue(secondValue is DateTime secondDate ? secondDate.Date.Add(new TimeSpan(23, 59, 59)) : secondValue+ " 23:59:59")}";
+                        return $"{fieldExpression} BETWEEN {FormatSqlValue(value)} AND {FormatSqlValue(EndOfDay(secondValue))}";
                     break;
                 case FilterOperator.DateGreaterThanOrEqual:
                     if (value != null)
@@ -452,7 +452,7 @@ namespace RALVAVEX.FreesqlContext
                     break;
                 case FilterOperator.DateLessThanOrEqual:
                     if (value != null)
-                        return fieldExpression + " <=" + FormatSqlValue(value is DateTime date ? date.Date.Add(new TimeSpan(23, 59, 59)) : value + " 23:59:59");
+                        return fieldExpression + " <=" + FormatSqlValue(EndOfDay(value));
                     break;
                 case FilterOperator.IsNotEmpty:
                     return fieldExpression + " IS NOT NULL ";
@@ -461,6 +461,14 @@ namespace RALVAVEX.FreesqlContext
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// 当天的最后一秒（23:59:59），日期字符串直接拼接
+        /// </summary>
+        private static object EndOfDay(object value)
+        {
+            return value is DateTime date ? date.Date.Add(new TimeSpan(23, 59, 59)) : value + " 23:59:59";
         }
 
         /// <summary>

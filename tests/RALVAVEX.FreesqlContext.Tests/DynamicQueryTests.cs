@@ -94,13 +94,14 @@ namespace RALVAVEX.FreesqlContext.Tests
         {
             string Sql(FilterType type, FilterOperator op, object value, object secondValue = null) =>
                 FreesqlQueryExtensions.BuildCompleteSqlCondition("b", "F", type, op, value, secondValue);
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fi-FI");
 
             Assert.Equal("b.\"F\" ilike '%o''k%'", Sql(FilterType.String, Contains, "o'k"));
             Assert.Equal("b.\"F\" ilike 'x%'", Sql(FilterType.Text, StartsWith, "x"));
             Assert.Equal("b.\"F\" not IN ('x','y')", Sql(FilterType.Text, NotEquals, new List<string> { "x", "y" }));
             Assert.Equal("1 = 0", Sql(FilterType.Text, Equal, new List<object>()));
             Assert.Equal("b.\"F\" IS NULL OR b.\"F\" = ''", Sql(FilterType.Text, IsEmpty, null));
-            Assert.Equal("b.\"F\" BETWEEN 1 AND 5", Sql(FilterType.Number, Between, 1, 5));
+            Assert.Equal("b.\"F\" BETWEEN -1 AND 5", Sql(FilterType.Number, Between, -1, 5));
             Assert.Null(Sql(FilterType.Number, FilterOperator.Range, 1, null));
             Assert.Equal("b.\"F\" <= 2.5", Sql(FilterType.Number, LessThanOrEqual, 2.5m));
             Assert.Equal("b.\"F\" IN (1,2)", Sql(FilterType.Enum, Equal, "1, 2"));

@@ -485,7 +485,7 @@ namespace RALVAVEX.FreesqlContext
 
             // 日期类型加引号
             if (value is DateTime dateValue)
-                return $"'{dateValue:yyyy-MM-dd HH:mm:ss}'";
+                return $"'{dateValue.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)}'";
 
             // 布尔类型处理
             if (value is bool boolValue)
@@ -494,11 +494,11 @@ namespace RALVAVEX.FreesqlContext
             // 数字类型直接返回
             if (value is byte || value is sbyte || value is short || value is ushort ||
                 value is int || value is uint || value is long || value is ulong)
-                return value.ToString();
+                return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
 
             // 浮点数类型直接返回
             if (value is float || value is double || value is decimal)
-                return value.ToString();
+                return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
 
             // 其他类型转为字符串并转义
             return $"'{EscapeSqlString(value.ToString())}'";

@@ -110,6 +110,7 @@ namespace RALVAVEX.FreesqlContext.Tests
             Assert.Equal("b.\"F\" NOT IN (1,2)", Sql(FilterType.DropdownSelect, NotEqual, new List<long> { 1, 2 }));
             Assert.Equal("b.\"F\" IN (1,2)", Sql(FilterType.DropdownText, Equal, new[] { 1, 2 }));
             Assert.Equal("b.\"F\" = 'x'", Sql(FilterType.DropdownText, Contains, "x"));
+            Assert.Equal("b.\"F\" IN ('1','A')", Sql(FilterType.DropdownText, Contains, "1, A"));
             Assert.Null(Sql(FilterType.DropdownText, NotEqual, "x"));
             Assert.Equal("b.\"F\" != 't'", Sql(FilterType.Bool, NotEqual, true));
             Assert.Equal("b.\"F\" BETWEEN '2026-01-01' AND '2026-01-31 23:59:59'",

@@ -413,6 +413,10 @@ namespace RALVAVEX.FreesqlContext
         /// </summary>
         private static string BuildDropdownTextSqlCondition(string fieldExpression, FilterOperator filterOperator, object value)
         {
+            // 逗号分隔的字符串按文本拆分，不转为数字
+            if (value is string strValue && strValue.Contains(","))
+                value = strValue.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+
             switch (filterOperator)
             {
                 case FilterOperator.Equals:

@@ -108,6 +108,7 @@ namespace RALVAVEX.FreesqlContext.Tests
             Assert.Equal("b.\"F\" IN (5)", Sql(FilterType.RelationKey, Contains, new List<long> { 0, 5 }));
             Assert.Equal("b.\"F\" NOT IN (1,'a')", Sql(FilterType.DropdownSelect, NotEqual, new List<object> { 1, "a" }));
             Assert.Equal("b.\"F\" NOT IN (1,2)", Sql(FilterType.DropdownSelect, NotEqual, new List<long> { 1, 2 }));
+            Assert.Equal("b.\"F\" NOT IN (1,2)", Sql(FilterType.DropdownEntity, NotEqual, "1, 2"));
             Assert.Equal("b.\"F\" IN (1,2)", Sql(FilterType.DropdownText, Equal, new[] { 1, 2 }));
             Assert.Equal("b.\"F\" = 'x'", Sql(FilterType.DropdownText, Contains, "x"));
             Assert.Equal("b.\"F\" IN ('1','A')", Sql(FilterType.DropdownText, Contains, "1, A"));

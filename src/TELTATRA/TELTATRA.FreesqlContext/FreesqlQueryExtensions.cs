@@ -395,6 +395,10 @@ namespace RALVAVEX.FreesqlContext
         /// </summary>
         private static string BuildNotInCondition(string fieldExpression, object value)
         {
+            // 逗号分隔的字符串与IN条件一样拆分，尝试转换为数字
+            if (value is string strValue && strValue.Contains(","))
+                value = strValue.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).Select(v => TryParseNumber(v) ?? v);
+
             if (value is System.Collections.IEnumerable objValues && !(value is string))
             {
                 var validObjValues = objValues.Cast<object>().Where(v => v != null).ToList();

@@ -4,6 +4,7 @@ using RALVAVEX.FreesqlContext.DynamicTables;
 using System.Reflection;
 using System.Linq.Expressions;
 using RALVAVEX.FreesqlContext.Extensions;
+using RALVAVEX.Utility.Helpers;
 using System.Numerics;
 
 namespace RALVAVEX.FreesqlContext
@@ -397,7 +398,7 @@ namespace RALVAVEX.FreesqlContext
         {
             // 逗号分隔的字符串与IN条件一样拆分，尝试转换为数字
             if (value is string strValue && strValue.Contains(","))
-                value = strValue.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).Select(v => TryParseNumber(v) ?? v);
+                value = strValue.ToList<string>().Select(v => TryParseNumber(v) ?? v);
 
             if (value is System.Collections.IEnumerable objValues && !(value is string))
             {
@@ -419,7 +420,7 @@ namespace RALVAVEX.FreesqlContext
         {
             // 逗号分隔的字符串按文本拆分，不转为数字
             if (value is string strValue && strValue.Contains(","))
-                value = strValue.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+                value = strValue.ToList<string>();
 
             switch (filterOperator)
             {

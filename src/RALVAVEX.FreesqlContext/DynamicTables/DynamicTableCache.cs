@@ -26,7 +26,7 @@ public static class DynamicTableCache
     private static readonly ConcurrentDictionary<FilterType, FilterOperator[]>
         _filterTypeOperatorCache = InitFilterTypeOperatorCache();
 
-    public static Dictionary<FilterOperator, string> _filterOperatorTranslations = IntiFilterOperatorTranslations();
+    public static Dictionary<FilterOperator, string> _filterOperatorTranslations = InitFilterOperatorTranslations();
 
     private static ConcurrentDictionary<FilterType, FilterOperator[]> InitFilterTypeOperatorCache()
     {
@@ -46,7 +46,7 @@ public static class DynamicTableCache
         return cache;
     }
 
-    private static Dictionary<FilterOperator, string> IntiFilterOperatorTranslations()
+    private static Dictionary<FilterOperator, string> InitFilterOperatorTranslations()
     {
         return new Dictionary<FilterOperator, string>
         {
@@ -152,7 +152,7 @@ public static class DynamicTableCache
             throw new ArgumentException($"未找到动态代码 '{dynamicCode}' 对应的DTO类型");
 
         // 提取本地化元数据并创建新的表配置
-        var tableConfig = ExtractTableConfigByTypes(types.OrderBy(t => IsSubQueryDtoType(t) == true ? 1 : 0).ToList());
+        var tableConfig = ExtractTableConfigByTypes(types.OrderBy(t => IsSubQueryDtoType(t) ? 1 : 0).ToList());
 
         // 缓存本地化结果
         _localizedMetadataCache.TryAdd(cacheKey, tableConfig);
@@ -234,7 +234,7 @@ public static class DynamicTableCache
 
     private static List<FieldGroupFilter> GetPageDefaultFilterFields(List<TableFieldInfo> fieldList)
     {
-        var defaultFiterQueryGroups = fieldList.Where(f => f.IsDefaultFilter)
+        var defaultFilterQueryGroups = fieldList.Where(f => f.IsDefaultFilter)
             .Select(f => new
                 {
                     FilterGroup = f.FilterGroup.IsEmpty() ? "default" : f.FilterGroup,
@@ -247,7 +247,7 @@ public static class DynamicTableCache
             .ToDictionary(g => g.Key, g => g.ToList()).OrderBy(c => c.Key);
 
         var pageDefaultFilterGroups = new List<FieldGroupFilter>();
-        foreach (var config in defaultFiterQueryGroups)
+        foreach (var config in defaultFilterQueryGroups)
         {
             var childField = config.Value.OrderBy(c => c.FilterDisplayOrder)
                 .Select(c => new FieldDisplayConfig()
@@ -287,12 +287,12 @@ public static class DynamicTableCache
     private static TableFieldInfo? CreateFieldInfo(PropertyInfo property)
     {
         // 获取字段映射特性
-        var attributes = property.GetCustomAttributes(false).OfType<IFieldMapAttribute>().FirstOrDefault();
+        var fieldMapAttribute = property.GetCustomAttributes(false).OfType<IFieldMapAttribute>().FirstOrDefault();
 
         var builder = new TableFieldInfoBuilder(property);
 
         return builder
-            .WithFieldMapping(attributes)
+            .WithFieldMapping(fieldMapAttribute)
             .WithFilter()
             .WithSort()
             .WithDisplay()

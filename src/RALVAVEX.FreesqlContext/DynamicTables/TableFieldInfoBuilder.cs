@@ -29,7 +29,7 @@ namespace RALVAVEX.FreesqlContext.DynamicTables
         {
             if (fieldMapAttribute == null) return this;
 
-            var _localizer = EngineContext.Current.Resolve<IStringLocalizer<CustomStringLocalizer>>();
+            var localizer = EngineContext.Current.Resolve<IStringLocalizer<CustomStringLocalizer>>();
 
             // 获取数据库字段名
             var actualFieldName = !string.IsNullOrEmpty(fieldMapAttribute.FieldName)
@@ -39,7 +39,7 @@ namespace RALVAVEX.FreesqlContext.DynamicTables
 
             // 显示名称
             var i18nKey = $"{_property.DeclaringType!.Name}.{fieldMapAttribute.DisplayName}";
-            var fieldDisplayName = _localizer[i18nKey].Value;
+            var fieldDisplayName = localizer[i18nKey].Value;
             if (fieldDisplayName.IsEmpty() || fieldDisplayName == i18nKey)
             {
                 fieldDisplayName = fieldMapAttribute.DisplayName;

@@ -14,35 +14,35 @@ namespace RALVAVEX.FreesqlContext.DynamicTables
             DynamicQueryRequest request, SubQueryResponse subQueryResponse = null)
             where T1 : class
         {
-            return (ISelect<T1>)(query as ISelect<T1>).ApplyDynamicQueryCore(request, subQueryResponse);
+            return (ISelect<T1>)query.ApplyDynamicQueryCore(request, subQueryResponse);
         }
 
         public static ISelect<T1, T2> ApplyDynamicQuery<T1, T2>(
             this ISelect<T1, T2> query,
             DynamicQueryRequest request, SubQueryResponse subQueryResponse = null) where T1 : class where T2 : class
         {
-            return (ISelect<T1, T2>)(query as ISelect<T1, T2>).ApplyDynamicQueryCore(request, subQueryResponse);
+            return (ISelect<T1, T2>)query.ApplyDynamicQueryCore(request, subQueryResponse);
         }
 
         public static ISelect<T1, T2, T3> ApplyDynamicQuery<T1, T2, T3>(
             this ISelect<T1, T2, T3> query,
             DynamicQueryRequest request, SubQueryResponse subQueryResponse = null) where T1 : class where T2 : class where T3 : class
         {
-            return (ISelect<T1, T2, T3>)(query as ISelect<T1, T2, T3>).ApplyDynamicQueryCore(request, subQueryResponse);
+            return (ISelect<T1, T2, T3>)query.ApplyDynamicQueryCore(request, subQueryResponse);
         }
 
         public static ISelect<T1, T2, T3, T4> ApplyDynamicQuery<T1, T2, T3, T4>(
             this ISelect<T1, T2, T3, T4> query,
             DynamicQueryRequest request, SubQueryResponse subQueryResponse = null) where T1 : class where T2 : class where T3 : class where T4 : class
         {
-            return (ISelect<T1, T2, T3, T4>)(query as ISelect<T1, T2, T3, T4>).ApplyDynamicQueryCore(request, subQueryResponse);
+            return (ISelect<T1, T2, T3, T4>)query.ApplyDynamicQueryCore(request, subQueryResponse);
         }
 
         public static ISelect<T1, T2, T3, T4, T5> ApplyDynamicQuery<T1, T2, T3, T4, T5>(
             this ISelect<T1, T2, T3, T4, T5> query,
             DynamicQueryRequest request, SubQueryResponse subQueryResponse = null) where T1 : class where T2 : class where T3 : class where T4 : class where T5 : class
         {
-            return (ISelect<T1, T2, T3, T4, T5>)(query as ISelect<T1, T2, T3, T4, T5>).ApplyDynamicQueryCore(request, subQueryResponse);
+            return (ISelect<T1, T2, T3, T4, T5>)query.ApplyDynamicQueryCore(request, subQueryResponse);
         }
 
         public static ISelect<T1, T2, T3, T4, T5, T6> ApplyDynamicQuery<T1, T2, T3, T4, T5, T6>(
@@ -50,7 +50,7 @@ namespace RALVAVEX.FreesqlContext.DynamicTables
           DynamicQueryRequest request, SubQueryResponse subQueryResponse = null) where T1 : class where T2 : class where T3 : class
           where T4 : class where T5 : class where T6 : class
         {
-            return (ISelect<T1, T2, T3, T4, T5, T6>)(query as ISelect<T1, T2, T3, T4, T5, T6>).ApplyDynamicQueryCore(request, subQueryResponse);
+            return (ISelect<T1, T2, T3, T4, T5, T6>)query.ApplyDynamicQueryCore(request, subQueryResponse);
         }
 
         public static ISelect<T1, T2, T3, T4, T5, T6, T7> ApplyDynamicQuery<T1, T2, T3, T4, T5, T6, T7>(
@@ -58,7 +58,7 @@ namespace RALVAVEX.FreesqlContext.DynamicTables
          DynamicQueryRequest request, SubQueryResponse subQueryResponse = null) where T1 : class where T2 : class where T3 : class
          where T4 : class where T5 : class where T6 : class where T7 : class
         {
-            return (ISelect<T1, T2, T3, T4, T5, T6, T7>)(query as ISelect<T1, T2, T3, T4, T5, T6, T7>).ApplyDynamicQueryCore(request, subQueryResponse);
+            return (ISelect<T1, T2, T3, T4, T5, T6, T7>)query.ApplyDynamicQueryCore(request, subQueryResponse);
         }
 
         public static ISelect<T1, T2, T3, T4, T5, T6, T7, T8> ApplyDynamicQuery<T1, T2, T3, T4, T5, T6, T7, T8>(
@@ -66,7 +66,7 @@ namespace RALVAVEX.FreesqlContext.DynamicTables
         DynamicQueryRequest request, SubQueryResponse subQueryResponse = null) where T1 : class where T2 : class where T3 : class
         where T4 : class where T5 : class where T6 : class where T7 : class where T8 : class
         {
-            return (ISelect<T1, T2, T3, T4, T5, T6, T7, T8>)(query as ISelect<T1, T2, T3, T4, T5, T6, T7, T8>).ApplyDynamicQueryCore(request, subQueryResponse);
+            return (ISelect<T1, T2, T3, T4, T5, T6, T7, T8>)query.ApplyDynamicQueryCore(request, subQueryResponse);
         }
 
         public static ISelect<T1, T2, T3, T4, T5, T6, T7, T8, T9> ApplyDynamicQuery<T1, T2, T3, T4, T5, T6, T7, T8, T9>(
@@ -74,7 +74,7 @@ namespace RALVAVEX.FreesqlContext.DynamicTables
         DynamicQueryRequest request, SubQueryResponse subQueryResponse = null) where T1 : class where T2 : class where T3 : class
         where T4 : class where T5 : class where T6 : class where T7 : class where T8 : class where T9 : class
         {
-            return (ISelect<T1, T2, T3, T4, T5, T6, T7, T8, T9>)(query as ISelect<T1, T2, T3, T4, T5, T6, T7, T8, T9>).ApplyDynamicQueryCore(request, subQueryResponse);
+            return (ISelect<T1, T2, T3, T4, T5, T6, T7, T8, T9>)query.ApplyDynamicQueryCore(request, subQueryResponse);
         }
 
         public static ISelect<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10> ApplyDynamicQuery<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10>(
@@ -82,7 +82,7 @@ namespace RALVAVEX.FreesqlContext.DynamicTables
         DynamicQueryRequest request, SubQueryResponse subQueryResponse = null) where T1 : class where T2 : class where T3 : class
         where T4 : class where T5 : class where T6 : class where T7 : class where T8 : class where T9 : class where T10 : class
         {
-            return (ISelect<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10>)(query as ISelect<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10>).ApplyDynamicQueryCore(request, subQueryResponse);
+            return (ISelect<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10>)query.ApplyDynamicQueryCore(request, subQueryResponse);
         }
 
         #region 子查询条件
@@ -91,35 +91,35 @@ namespace RALVAVEX.FreesqlContext.DynamicTables
             this ISelect<T1> query,
             DynamicQueryRequest request) where T1 : class
         {
-            return (query as ISelect<T1>).ApplyDynamicSubQueryCore(request) as ISelect<T1>;
+            return query.ApplyDynamicSubQueryCore(request) as ISelect<T1>;
         }
 
         public static ISelect<T1, T2> ApplyDynamicSubQuery<T1, T2>(
             this ISelect<T1, T2> query,
             DynamicQueryRequest request) where T1 : class where T2 : class
         {
-            return (query as ISelect<T1, T2>).ApplyDynamicSubQueryCore(request) as ISelect<T1, T2>;
+            return query.ApplyDynamicSubQueryCore(request) as ISelect<T1, T2>;
         }
 
         public static ISelect<T1, T2, T3> ApplyDynamicSubQuery<T1, T2, T3>(
             this ISelect<T1, T2, T3> query,
             DynamicQueryRequest request) where T1 : class where T2 : class where T3 : class
         {
-            return (query as ISelect<T1, T2, T3>).ApplyDynamicSubQueryCore(request) as ISelect<T1, T2, T3>;
+            return query.ApplyDynamicSubQueryCore(request) as ISelect<T1, T2, T3>;
         }
 
         public static ISelect<T1, T2, T3, T4> ApplyDynamicSubQuery<T1, T2, T3, T4>(
             this ISelect<T1, T2, T3, T4> query,
             DynamicQueryRequest request) where T1 : class where T2 : class where T3 : class where T4 : class
         {
-            return (query as ISelect<T1, T2, T3, T4>).ApplyDynamicSubQueryCore(request) as ISelect<T1, T2, T3, T4>;
+            return query.ApplyDynamicSubQueryCore(request) as ISelect<T1, T2, T3, T4>;
         }
 
         public static ISelect<T1, T2, T3, T4, T5> ApplyDynamicSubQuery<T1, T2, T3, T4, T5>(
             this ISelect<T1, T2, T3, T4, T5> query,
             DynamicQueryRequest request) where T1 : class where T2 : class where T3 : class where T4 : class where T5 : class
         {
-            return (query as ISelect<T1, T2, T3, T4, T5>).ApplyDynamicSubQueryCore(request) as ISelect<T1, T2, T3, T4, T5>;
+            return query.ApplyDynamicSubQueryCore(request) as ISelect<T1, T2, T3, T4, T5>;
         }
 
         public static ISelect<T1, T2, T3, T4, T5, T6> ApplyDynamicSubQuery<T1, T2, T3, T4, T5, T6>(
@@ -127,7 +127,7 @@ namespace RALVAVEX.FreesqlContext.DynamicTables
           DynamicQueryRequest request) where T1 : class where T2 : class where T3 : class
           where T4 : class where T5 : class where T6 : class
         {
-            return (query as ISelect<T1, T2, T3, T4, T5, T6>).ApplyDynamicSubQueryCore(request) as ISelect<T1, T2, T3, T4, T5, T6>;
+            return query.ApplyDynamicSubQueryCore(request) as ISelect<T1, T2, T3, T4, T5, T6>;
         }
 
         public static ISelect<T1, T2, T3, T4, T5, T6, T7> ApplyDynamicSubQuery<T1, T2, T3, T4, T5, T6, T7>(
@@ -135,7 +135,7 @@ namespace RALVAVEX.FreesqlContext.DynamicTables
          DynamicQueryRequest request) where T1 : class where T2 : class where T3 : class
          where T4 : class where T5 : class where T6 : class where T7 : class
         {
-            return (query as ISelect<T1, T2, T3, T4, T5, T6, T7>).ApplyDynamicSubQueryCore(request) as ISelect<T1, T2, T3, T4, T5, T6, T7>;
+            return query.ApplyDynamicSubQueryCore(request) as ISelect<T1, T2, T3, T4, T5, T6, T7>;
         }
 
         public static ISelect<T1, T2, T3, T4, T5, T6, T7, T8> ApplyDynamicSubQuery<T1, T2, T3, T4, T5, T6, T7, T8>(
@@ -143,7 +143,7 @@ namespace RALVAVEX.FreesqlContext.DynamicTables
         DynamicQueryRequest request) where T1 : class where T2 : class where T3 : class
         where T4 : class where T5 : class where T6 : class where T7 : class where T8 : class
         {
-            return (query as ISelect<T1, T2, T3, T4, T5, T6, T7, T8>).ApplyDynamicSubQueryCore(request) as ISelect<T1, T2, T3, T4, T5, T6, T7, T8>;
+            return query.ApplyDynamicSubQueryCore(request) as ISelect<T1, T2, T3, T4, T5, T6, T7, T8>;
         }
 
         public static ISelect<T1, T2, T3, T4, T5, T6, T7, T8, T9> ApplyDynamicSubQuery<T1, T2, T3, T4, T5, T6, T7, T8, T9>(
@@ -151,7 +151,7 @@ namespace RALVAVEX.FreesqlContext.DynamicTables
         DynamicQueryRequest request) where T1 : class where T2 : class where T3 : class
         where T4 : class where T5 : class where T6 : class where T7 : class where T8 : class where T9 : class
         {
-            return (query as ISelect<T1, T2, T3, T4, T5, T6, T7, T8, T9>).ApplyDynamicSubQueryCore(request) as ISelect<T1, T2, T3, T4, T5, T6, T7, T8, T9>;
+            return query.ApplyDynamicSubQueryCore(request) as ISelect<T1, T2, T3, T4, T5, T6, T7, T8, T9>;
         }
 
         public static ISelect<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10> ApplyDynamicSubQuery<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10>(
@@ -159,7 +159,7 @@ namespace RALVAVEX.FreesqlContext.DynamicTables
         DynamicQueryRequest request) where T1 : class where T2 : class where T3 : class
         where T4 : class where T5 : class where T6 : class where T7 : class where T8 : class where T9 : class where T10 : class
         {
-            return (query as ISelect<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10>).ApplyDynamicSubQueryCore(request) as ISelect<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10>;
+            return query.ApplyDynamicSubQueryCore(request) as ISelect<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10>;
         }
         #endregion
     }

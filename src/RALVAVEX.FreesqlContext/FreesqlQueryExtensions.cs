@@ -99,7 +99,7 @@ namespace RALVAVEX.FreesqlContext
         /// 应用过滤条件 - 响应类版本
         /// </summary>
         private static object ApplyFilters(object query, List<FieldFilter> filters, DynamicTableConfig tableConfig, bool isDebug)
-              {
+        {
             if (filters == null || filters.Count == 0)
                 return query;
 
@@ -192,29 +192,27 @@ namespace RALVAVEX.FreesqlContext
             // 如果是列表，根据操作符构建相应的SQL IN/NOT IN条件
             if (valueList != null)
             {
+                valueList = valueList.Where(v => v != null).ToList();
+                if (!valueList.Any())
                 {
-                    valueList = valueList.Cast<object>().Where(v => v != null && v != null).ToList();
-                    if (!valueList.Any())
-                    {
-                        return "1 = 0";
-                    }
-                    switch (filterOperator)
-                    {
-                        case FilterOperator.NotEquals:
-                            return $"{fieldExpression} not IN ({string.Join(",", valueList.Select(c => FormatSqlValue(c)))})";
-                        case FilterOperator.Contains:
-                        case FilterOperator.Equals:
-                        case FilterOperator.StartsWith:
-                        case FilterOperator.EndsWith:
-                            return $"{fieldExpression} IN ({string.Join(",", valueList.Select(c => FormatSqlValue(c)))})";
+                    return "1 = 0";
+                }
+                switch (filterOperator)
+                {
+                    case FilterOperator.NotEquals:
+                        return $"{fieldExpression} not IN ({string.Join(",", valueList.Select(c => FormatSqlValue(c)))})";
+                    case FilterOperator.Contains:
+                    case FilterOperator.Equals:
+                    case FilterOperator.StartsWith:
+                    case FilterOperator.EndsWith:
+                        return $"{fieldExpression} IN ({string.Join(",", valueList.Select(c => FormatSqlValue(c)))})";
 
-                        case FilterOperator.IsEmpty:
-                            return $"{fieldExpression} IS NULL OR {fieldExpression} = ''";
-                        case FilterOperator.IsNotEmpty:
-                            return $"{fieldExpression} IS NOT NULL AND {fieldExpression} != ''";
-                        default:
-                            return null;
-                    }
+                    case FilterOperator.IsEmpty:
+                        return $"{fieldExpression} IS NULL OR {fieldExpression} = ''";
+                    case FilterOperator.IsNotEmpty:
+                        return $"{fieldExpression} IS NOT NULL AND {fieldExpression} != ''";
+                    default:
+                        return null;
                 }
             }
 
@@ -333,8 +331,7 @@ namespace RALVAVEX.FreesqlContext
                 if (!validStringValues.Any())
                     return "1 = 0";
 
-                string sqlPredicate = $"{fieldExpression} IN ({string.Join(",", validStringValues.Select(c => FormatSqlValue(c)))})";
-                return sqlPredicate;
+                return $"{fieldExpression} IN ({string.Join(",", validStringValues.Select(c => FormatSqlValue(c)))})";
             }
 
             // 支持object列表
@@ -344,8 +341,7 @@ namespace RALVAVEX.FreesqlContext
                 if (!validObjValues.Any())
                     return "1 = 0";
 
-                string sqlPredicate = $"{fieldExpression} IN ({string.Join(",", validObjValues.Select(FormatSqlValue))})";
-                return sqlPredicate;
+                return $"{fieldExpression} IN ({string.Join(",", validObjValues.Select(FormatSqlValue))})";
             }
 
             // 支持逗号分隔的字符串
@@ -354,20 +350,16 @@ namespace RALVAVEX.FreesqlContext
                 var splitValues = strValue.Split(',', StringSplitOptions.RemoveEmptyEntries)
                     .Select(v => v.Trim())
                     .Where(v => !string.IsNullOrEmpty(v))
-                    .Select(v => TryParseNumber(v) ?? (object)v) // 尝试转换为数字，否则保持字符串
+                    .Select(v => TryParseNumber(v) ?? v) // 尝试转换为数字，否则保持字符串
                     .ToList();
                 if (!splitValues.Any())
                     return "1 = 0";
 
-                string sqlPredicate = $"{fieldExpression} IN ({string.Join(",", splitValues.Select(FormatSqlValue))})";
-                return sqlPredicate;
+                return $"{fieldExpression} IN ({string.Join(",", splitValues.Select(FormatSqlValue))})";
             }
 
             // 单个值
-            {
-                string sqlPredicate = $"{fieldExpression} = {FormatSqlValue(value)}";
-                return sqlPredicate;
-            }
+            return $"{fieldExpression} = {FormatSqlValue(value)}";
         }
 
         /// <summary>
@@ -442,7 +434,7 @@ namespace RALVAVEX.FreesqlContext
             if (value != null && filterOperator ==  FilterOperator.Contains)
             {
                 objectSet = value is string ? null : (value as System.Collections.IEnumerable)?.Cast<object>().ToList();
-                if (objectSet != null && (objectSet != null && objectSet.Count==2))
+                if (objectSet != null && objectSet.Count==2)
                 {
                     filterOperator = FilterOperator.Between;
                     value = objectSet[0];

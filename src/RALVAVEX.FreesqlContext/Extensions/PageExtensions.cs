@@ -28,7 +28,7 @@ namespace RALVAVEX.FreesqlContext.Extensions
         public static async Task<IPageList<T>> ToListPagedAsync<T>(this ISelect<object> query, PagingBaseRequest request) where T : class
         {
             var sorts = request.Sorts;
-            if (sorts.HasValue() && sorts != null)
+            if (sorts.HasValue())
             {
                 //重新构造sort，将字段修正和T中的属性一致，解决sql语句where后相关字段大小写不一的问题,兼容支持postgresql使用双引号的处理
                 var propertyNames = typeof(T).GetProperties().Select(r => r.Name).ToList();
@@ -40,8 +40,7 @@ namespace RALVAVEX.FreesqlContext.Extensions
                         var trueName = propertyNames.FirstOrDefault(r => r.Equals(field, StringComparison.OrdinalIgnoreCase));
                         if (!string.IsNullOrEmpty(trueName))
                         {
-                            string sortStr = $"{($"\"{trueName}\" ")} {(item.IsAsc() ? "" : "desc")}";
-                            query.OrderBy(sortStr);
+                            query.OrderBy($"\"{trueName}\" {(item.IsAsc() ? "" : "desc")}");
                         }
                     }
                 }
@@ -68,7 +67,7 @@ namespace RALVAVEX.FreesqlContext.Extensions
             else
             {
                 request.SetSortFieldMapping(typeof(TResponse));
-                if (sorts.HasValue() && sorts != null)
+                if (sorts.HasValue())
                 {
                     foreach (var item in sorts)
                     {
@@ -94,7 +93,7 @@ namespace RALVAVEX.FreesqlContext.Extensions
                 var sorts = request.Sorts;
                 //不使用propertysort就得设置字段相关的排序映射，不然
                 request.SetSortFieldMapping(select.Body);
-                if (sorts.HasValue() && sorts != null)
+                if (sorts.HasValue())
                 {
                     foreach (var item in sorts)
                     {
@@ -118,7 +117,7 @@ namespace RALVAVEX.FreesqlContext.Extensions
             {
                 request.SetSortFieldMapping(select.Body);
                 var sorts = request.Sorts;
-                if (sorts.HasValue() && sorts != null)
+                if (sorts.HasValue())
                 {
                     foreach (var item in sorts)
                     {
@@ -142,7 +141,7 @@ namespace RALVAVEX.FreesqlContext.Extensions
             {
                 request.SetSortFieldMapping(select.Body);
                 var sorts = request.Sorts;
-                if (sorts.HasValue() && sorts != null)
+                if (sorts.HasValue())
                 {
                     foreach (var item in sorts)
                     {
@@ -166,7 +165,7 @@ namespace RALVAVEX.FreesqlContext.Extensions
             {
                 request.SetSortFieldMapping(select.Body);
                 var sorts = request.Sorts;
-                if (sorts.HasValue() && sorts != null)
+                if (sorts.HasValue())
                 {
                     foreach (var item in sorts)
                     {
@@ -190,7 +189,7 @@ namespace RALVAVEX.FreesqlContext.Extensions
             {
                 request.SetSortFieldMapping(select.Body);
                 var sorts = request.Sorts;
-                if (sorts.HasValue() && sorts != null)
+                if (sorts.HasValue())
                 {
                     foreach (var item in sorts)
                     {
@@ -214,7 +213,7 @@ namespace RALVAVEX.FreesqlContext.Extensions
             {
                 request.SetSortFieldMapping(select.Body);
                 var sorts = request.Sorts;
-                if (sorts.HasValue() && sorts != null)
+                if (sorts.HasValue())
                 {
                     foreach (var item in sorts)
                     {
@@ -238,7 +237,7 @@ namespace RALVAVEX.FreesqlContext.Extensions
             {
                 request.SetSortFieldMapping(select.Body);
                 var sorts = request.Sorts;
-                if (sorts.HasValue() && sorts != null)
+                if (sorts.HasValue())
                 {
                     foreach (var item in sorts)
                     {
@@ -262,7 +261,7 @@ namespace RALVAVEX.FreesqlContext.Extensions
             {
                 request.SetSortFieldMapping(select.Body);
                 var sorts = request.Sorts;
-                if (sorts.HasValue() && sorts != null)
+                if (sorts.HasValue())
                 {
                     foreach (var item in sorts)
                     {
@@ -286,7 +285,7 @@ namespace RALVAVEX.FreesqlContext.Extensions
             {
                 request.SetSortFieldMapping(select.Body);
                 var sorts = request.Sorts;
-                if (sorts.HasValue() && sorts != null)
+                if (sorts.HasValue())
                 {
                     foreach (var item in sorts)
                     {
@@ -310,7 +309,7 @@ namespace RALVAVEX.FreesqlContext.Extensions
             {
                 request.SetSortFieldMapping(select.Body);
                 var sorts = request.Sorts;
-                if (sorts.HasValue() && sorts != null)
+                if (sorts.HasValue())
                 {
                     foreach (var item in sorts)
                     {
@@ -334,7 +333,7 @@ namespace RALVAVEX.FreesqlContext.Extensions
             {
                 request.SetSortFieldMapping(select.Body);
                 var sorts = request.Sorts;
-                if (sorts.HasValue() && sorts != null)
+                if (sorts.HasValue())
                 {
                     foreach (var item in sorts)
                     {
@@ -358,7 +357,7 @@ namespace RALVAVEX.FreesqlContext.Extensions
             {
                 request.SetSortFieldMapping(select.Body);
                 var sorts = request.Sorts;
-                if (sorts.HasValue() && sorts != null)
+                if (sorts.HasValue())
                 {
                     foreach (var item in sorts)
                     {
@@ -382,7 +381,7 @@ namespace RALVAVEX.FreesqlContext.Extensions
             {
                 request.SetSortFieldMapping(select.Body);
                 var sorts = request.Sorts;
-                if (sorts.HasValue() && sorts != null)
+                if (sorts.HasValue())
                 {
                     foreach (var item in sorts)
                     {
@@ -406,7 +405,7 @@ namespace RALVAVEX.FreesqlContext.Extensions
             {
                 request.SetSortFieldMapping(select.Body);
                 var sorts = request.Sorts;
-                if (sorts.HasValue() && sorts != null)
+                if (sorts.HasValue())
                 {
                     foreach (var item in sorts)
                     {
@@ -430,7 +429,7 @@ namespace RALVAVEX.FreesqlContext.Extensions
             {
                 request.SetSortFieldMapping(select.Body);
                 var sorts = request.Sorts;
-                if (sorts.HasValue() && sorts != null)
+                if (sorts.HasValue())
                 {
                     foreach (var item in sorts)
                     {
@@ -454,7 +453,7 @@ namespace RALVAVEX.FreesqlContext.Extensions
             {
                 request.SetSortFieldMapping(select.Body);
                 var sorts = request.Sorts;
-                if (sorts.HasValue() && sorts != null)
+                if (sorts.HasValue())
                 {
                     foreach (var item in sorts)
                     {
@@ -470,7 +469,7 @@ namespace RALVAVEX.FreesqlContext.Extensions
         }
         private static IPageList<TResponse> ConvertPageList<TResponse>(List<TResponse> list, long total, PagingBaseRequest pagingSearch)
         {
-            var result = new PageList<TResponse>
+            return new PageList<TResponse>
             {
                 Items = list,
                 PageIndex = pagingSearch.PageIndex,
@@ -479,7 +478,6 @@ namespace RALVAVEX.FreesqlContext.Extensions
                 IndexFrom = 1,
                 TotalPages = GetTotalPages(total, pagingSearch.PageSize)
             };
-            return result;
         }
         private static int GetTotalPages(long totalCount, int pageSize)
         {

@@ -37,8 +37,7 @@ namespace RALVAVEX.FreesqlContext
             if (configuration != null && configuration.GetValue<bool>("UseAdoConnectionPool"))
                 freeSqlBuilder.UseAdoConnectionPool(true);
 
-            var configIFreeSql = typeof(IFreeSql<>);
-            configIFreeSql = configIFreeSql.MakeGenericType(dbContext.GetType());
+            var configIFreeSql = typeof(IFreeSql<>).MakeGenericType(dbContext.GetType());
 
             var buildMethod = typeof(FreeSqlBuilder).GetMethods()
                 .Where(c => c.Name.Equals("Build") && c.ContainsGenericParameters).First();

@@ -241,8 +241,8 @@ public static class DynamicTableCache
                     f.FilterType,
                     f.FilterDisplayOrder,
                     QueryKey = f.DtoPropertyName,
-                    FieldDisplayName = f.FieldDisplayName,
-                    FieldName = f.FieldName
+                    f.FieldDisplayName,
+                    f.FieldName
                 }).GroupBy(f => f.FilterGroup)
             .ToDictionary(g => g.Key, g => g.ToList()).OrderBy(c => c.Key);
 
@@ -257,10 +257,9 @@ public static class DynamicTableCache
 
             if (childField.Any())
             {
-                var firstField = childField.First();
                 pageDefaultFilterGroups.Add(new FieldGroupFilter
                 {
-                    SelectField = firstField.FieldName,
+                    SelectField = childField.First().FieldName,
                     ChildrenFields = childField
                 });
             }
@@ -289,9 +288,7 @@ public static class DynamicTableCache
         // 获取字段映射特性
         var fieldMapAttribute = property.GetCustomAttributes(false).OfType<IFieldMapAttribute>().FirstOrDefault();
 
-        var builder = new TableFieldInfoBuilder(property);
-
-        return builder
+        return new TableFieldInfoBuilder(property)
             .WithFieldMapping(fieldMapAttribute)
             .WithFilter()
             .WithSort()

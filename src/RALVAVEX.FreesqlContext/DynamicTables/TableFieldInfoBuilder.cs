@@ -88,7 +88,7 @@ namespace RALVAVEX.FreesqlContext.DynamicTables
             }
 
             // 根据过滤类型决定是否允许多选
-            var isMultiple = (filterType == FilterType.Enum || filterType == FilterType.RelationKey) ? filterAttribute.IsMultiple : false;
+            var isMultiple = (filterType == FilterType.Enum || filterType == FilterType.RelationKey) && filterAttribute.IsMultiple;
 
             _fieldInfo.FilterType = filterType;
             _fieldInfo.FilterSort = filterAttribute.FilterSort;

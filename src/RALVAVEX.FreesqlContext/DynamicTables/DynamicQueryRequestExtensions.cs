@@ -224,8 +224,7 @@ namespace RALVAVEX.FreesqlContext.DynamicTables
 
         private static Dictionary<string, PropertyInfo> GetOrCreatePropertyMap<TRequest>()
         {
-            var type = typeof(TRequest);
-            return PropertyCache.GetOrAdd(type, BuildPropertyMap);
+            return PropertyCache.GetOrAdd(typeof(TRequest), BuildPropertyMap);
         }
 
         private static Dictionary<string, PropertyInfo> BuildPropertyMap(Type type)

@@ -490,11 +490,9 @@ namespace RALVAVEX.FreesqlContext.Extensions
         }
         public static IPageList<TResponse> ToPageList<T, TResponse>(this IPageList<T> pageList, IMapper mapper)
         {
-            var result = mapper.Map<List<TResponse>>(pageList.Items);
-
             return new PageList<TResponse>
             {
-                Items = result,
+                Items = mapper.Map<List<TResponse>>(pageList.Items),
                 PageIndex = pageList.PageIndex,
                 PageSize = pageList.PageSize,
                 TotalCount = pageList.TotalCount,

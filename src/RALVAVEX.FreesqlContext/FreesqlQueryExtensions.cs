@@ -137,12 +137,8 @@ namespace RALVAVEX.FreesqlContext
             string tableAlias = GetTableAliasForField(fieldInfo.TableType, tableConfig, query);
 
             // 基本属性直接构建SQL条件
-            string dataBaseFieldName = fieldInfo.DatabaseFieldName;
-            object value = filter.Value;
-            object secondValue = filter.SecondValue;
-
             // 完整地构建带表别名的SQL条件
-            string completeSqlCondition = BuildCompleteSqlCondition(tableAlias, dataBaseFieldName, fieldInfo.FilterType, filter.Operator, value, secondValue);
+            string completeSqlCondition = BuildCompleteSqlCondition(tableAlias, fieldInfo.DatabaseFieldName, fieldInfo.FilterType, filter.Operator, filter.Value, filter.SecondValue);
 
             // 应用简化的SQL条件
             if (!string.IsNullOrEmpty(completeSqlCondition))
@@ -585,9 +581,7 @@ namespace RALVAVEX.FreesqlContext
                 return null;
 
             // 获取查询对象的实际类型
-            var queryType = query.GetType();
-
-            return queryType.GenericTypeArguments.ToList();
+            return query.GetType().GenericTypeArguments.ToList();
         }
         #endregion
     }

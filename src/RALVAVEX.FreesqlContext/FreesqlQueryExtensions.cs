@@ -343,9 +343,7 @@ namespace RALVAVEX.FreesqlContext
             // 支持逗号分隔的字符串
             if (value is string strValue && strValue.Contains(","))
             {
-                var splitValues = strValue.Split(',', StringSplitOptions.RemoveEmptyEntries)
-                    .Select(v => v.Trim())
-                    .Where(v => !string.IsNullOrEmpty(v))
+                var splitValues = strValue.ToList<string>()
                     .Select(v => TryParseNumber(v) ?? v) // 尝试转换为数字，否则保持字符串
                     .ToList();
                 if (!splitValues.Any())

@@ -1,5 +1,6 @@
 using FreeSql;
 using RALVAVEX.DTO.Models.DynamicTables;
+using Serilog;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -294,6 +295,7 @@ namespace RALVAVEX.FreesqlContext.DynamicTables
 
         private static void LogConversionError(string filterName, string propertyName, Exception ex)
         {
+            Log.Warning(ex, "过滤条件 {FilterName} 的值无法转换为属性 {PropertyName} 的类型", filterName, propertyName);
         }
 
 

@@ -128,6 +128,7 @@ namespace RALVAVEX.FreesqlContext.Tests
         public class OrderQueryRequest : DynamicQueryRequest
         {
             public int? MinAmount { get; set; }
+            public decimal? MaxAmount { get; set; }
             public bool? IsPaid { get; set; }
             public DateTime? From { get; set; }
             public OrderStatus Status { get; set; }
@@ -138,13 +139,14 @@ namespace RALVAVEX.FreesqlContext.Tests
         [Fact]
         public void MapFiltersToProperties_ConvertsFilterValuesOntoTheRequest()
         {
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             var request = new OrderQueryRequest();
             request.Filters.AddRange(new[] { F("minAmount", Equal, "100"), F("IsPaid", Equal, "1"), F("From", Later, "2026-01-05"),
-                F("Status", Equal, "Shipped"), F("Keyword", Contains, "abc"), F("Total", Equal, 7) });
+                F("Status", Equal, "Shipped"), F("Keyword", Contains, "abc"), F("Total", Equal, 7), F("MaxAmount", LessThan, "99.5") });
             request.MapFiltersToProperties();
 
-            Assert.Equal((100, true, new DateTime(2026, 1, 5), OrderStatus.Shipped, "abc", 7L),
-                (request.MinAmount, request.IsPaid, request.From, request.Status, request.Keyword, request.Total));
+            Assert.Equal((100, true, new DateTime(2026, 1, 5), OrderStatus.Shipped, "abc", 7L, 99.5m),
+                (request.MinAmount, request.IsPaid, request.From, request.Status, request.Keyword, request.Total, request.MaxAmount));
         }
 
         [Fact]

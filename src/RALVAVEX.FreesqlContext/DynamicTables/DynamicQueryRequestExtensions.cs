@@ -69,7 +69,7 @@ namespace RALVAVEX.FreesqlContext.DynamicTables
 
                 // 处理数字类型
                 if (IsNumericType(underlyingType))
-                    return System.Convert.ChangeType(stringValue, underlyingType);
+                    return System.Convert.ChangeType(stringValue, underlyingType, System.Globalization.CultureInfo.InvariantCulture);
 
                 // 其他类型使用Convert.ChangeType
                 return ConvertGeneric(stringValue, underlyingType);

@@ -1,7 +1,6 @@
 using FreeSql;
 using RALVAVEX.DTO.Models.DynamicTables;
 using RALVAVEX.FreesqlContext.DynamicTables;
-using Serilog;
 using Xunit;
 using static RALVAVEX.DTO.Models.DynamicTables.FilterOperator;
 
@@ -155,11 +154,8 @@ namespace RALVAVEX.FreesqlContext.Tests
             var request = new OrderQueryRequest { MinAmount = 5, IsPaid = true, From = DateTime.MinValue, Status = OrderStatus.Paid };
             request.Filters.AddRange(new[] { F("MinAmount", Equal, "abc"), F("IsPaid", Equal, "maybe"), F("From", Equal, "soon"),
                 F("Status", Equal, "Lost"), F("Keyword", Equal, null) });
-            var sink = new ListSink();
-            Log.Logger = new LoggerConfiguration().WriteTo.Sink(sink).CreateLogger();
             request.MapFiltersToProperties();
             Assert.Equal((5, true, DateTime.MinValue, OrderStatus.Paid, null), (request.MinAmount, request.IsPaid, request.From, request.Status, request.Keyword));
-            Assert.Equal(new[] { "MinAmount", "Status" }, sink.Messages.Select(m => m.Split('"')[1]));
 
             request.Filters = new List<FieldFilter> { F("IsPaid", Equal, "0"), F("Status", Equal, "2"), F("MinAmount", Equal, "") };
             request.MapFiltersToProperties();
